@@ -35,7 +35,7 @@ namespace AlmeVo.Watcher
             binding.ReaderQuotas.MaxNameTableCharCount = Int32.MaxValue;
             binding.ReaderQuotas.MaxStringContentLength = Int32.MaxValue;
 
-            _factory = new System.ServiceModel.ChannelFactory<IWatcherService>(binding, new EndpointAddress(SERVICE_ADDRESS));
+            _factory = new System.ServiceModel.ChannelFactory<IWatcherService>(binding, new EndpointAddress(Environment.GetEnvironmentVariable("WATCHER_SERVICE_ADDRESS") ?? SERVICE_ADDRESS));
             _channel = _factory.CreateChannel();
             LogIn(login, password);
         }
