@@ -47,10 +47,12 @@ namespace AlmeVo.Watcher
 
             try
             {
-                Client proxy = new Client(Settings.Login, Settings.Pasword);
-                // int.Parse throws on non-digit input, which the catch reports like a service
-                // error; a code such as "042" parses to 42.
-                tour = proxy.GetTourDescriptionByCode(int.Parse(tCode.Text.Trim()));
+                using (Client proxy = new Client(Settings.Login, Settings.Pasword))
+                {
+                    // int.Parse throws on non-digit input, which the catch reports like a service
+                    // error; a code such as "042" parses to 42.
+                    tour = proxy.GetTourDescriptionByCode(int.Parse(tCode.Text.Trim()));
+                }
             }
             catch (Exception ex)
             {

@@ -81,11 +81,14 @@ namespace AlmeVo.Watcher
                 {
                     // A new client is built from the saved login on every poll instead of reusing
                     // _client, so it follows a user change made through the File menu.
-                    Client client = new Client(Settings.Login, Settings.Pasword);
-                    // The poll window runs from the start of yesterday to now, so an order created
-                    // before midnight is still seen just after it; no filter and hidden orders
-                    // excluded, so a hidden order never raises a notice.
-                    var orders = client.GetOrders(DateTime.Now.Date.AddDays(-1), DateTime.Now, null, false).ToArray();
+                    Order[] orders;
+                    using (Client client = new Client(Settings.Login, Settings.Pasword))
+                    {
+                        // The poll window runs from the start of yesterday to now, so an order created
+                        // before midnight is still seen just after it; no filter and hidden orders
+                        // excluded, so a hidden order never raises a notice.
+                        orders = client.GetOrders(DateTime.Now.Date.AddDays(-1), DateTime.Now, null, false).ToArray();
+                    }
                     if (orders.Length > 0)
                     {
                         // Определить максимальный идентификатор заказа
@@ -212,11 +215,12 @@ namespace AlmeVo.Watcher
         // Ищет заказы.
         private void FindOrders(Client client)
         {
+            Client created = null;
             try
             {
                 if (client == null)
                 {
-                    client = new Client(Settings.Login, Settings.Pasword);
+                    client = created = new Client(Settings.Login, Settings.Pasword);
                 }
 
                 // The end date is stretched to 23:59:59 so the whole last day is included.
@@ -265,6 +269,13 @@ namespace AlmeVo.Watcher
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
+            finally
+            {
+                if (created != null)
+                {
+                    created.Dispose();
+                }
             }
         }
 
@@ -485,16 +496,17 @@ namespace AlmeVo.Watcher
         // Пометка заказа на удаление
         private void dg_Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            DataRowView drv = this.dg.SelectedItem as DataRowView;
+            DataRowView drv = ((FrameworkElement)sender).DataContext as DataRowView;
             // Leading zeros are trimmed before parsing the id string from the first column; the
-            // selected row is used, which is assumed to be the row whose link was clicked.
+            // row is the one whose link was clicked, whether or not it is selected.
             int id = int.Parse(((string)drv[0]).TrimStart(new[] { '0' }));
             
             try
             {
-                Client client = new Client(Settings.Login, Settings.Pasword);
-
-                client.HideOrder(id);
+                using (Client client = new Client(Settings.Login, Settings.Pasword))
+                {
+                    client.HideOrder(id);
+                }
             }
             catch (Exception ex)
             {
@@ -532,11 +544,12 @@ namespace AlmeVo.Watcher
             }
 
             TourDescription td = null;
-            Client client;
             try
             {
-                client = new Client(Settings.Login, Settings.Pasword);
-                td = client.GetTourDescriptionByCode(int.Parse(tCode.Text.Trim()));
+                using (Client client = new Client(Settings.Login, Settings.Pasword))
+                {
+                    td = client.GetTourDescriptionByCode(int.Parse(tCode.Text.Trim()));
+                }
             }
             catch (Exception ex)
             {
