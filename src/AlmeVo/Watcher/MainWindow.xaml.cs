@@ -354,7 +354,7 @@ namespace AlmeVo.Watcher
                     // With HasValue already checked above, this branch means tickets are
                     // explicitly not included; it shows the same "no flight data" state as a
                     // missing value.
-                    if (!o.TicketsIncluded.GetValueOrDefault() && o.TicketsIncluded.HasValue)
+                    if (o.TicketsIncluded == false)
                     {
                         this.lY.Content = "нет данных о перелётах";
                         this.lC.Visibility = System.Windows.Visibility.Hidden;
